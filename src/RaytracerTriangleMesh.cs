@@ -377,34 +377,24 @@ namespace RaytracerGUI {
                 Vector3D e2 = _corners[2] - _corners[0];
                 Vector3D o = r.Start - _corners[0];
                 
-                double qx = -r.Direction.Y / -r.Direction.X;
-                double a = e2.Y - e2.X * qx;
-                double b = e1.Y - e1.X * qx;
-                double c = o.Y - o.X * qx;
-                
-                qx = -r.Direction.Z / -r.Direction.X;
-                double d = e2.Z - e2.X * qx;
-                double e = e1.Z - e1.X * qx;
-                double f = o.Z - o.X * qx;
-                
-                qx = d / a;
-                e -= b * qx;
-                f -= c * qx;
+                Vector3D p = r.Direction ^ e2;
+                Vector3D q = o ^ e1;
+                double det = e1 * p;
 
                 point = null;
                 normal = null;
                 
-                double v = f / e;
+                double v = (o * p) / det;
                 if (v < 0 || v > 1) { //Erste baryzentrische Koordinate außerhalb
                     return null;
                 }
                 
-                double w = (c - b * v) / a;
+                double w = (r.Direction * q) / det;
                 if (w < 0 || (v + w) > 1) { //Zweite baryzentrische Koordinate außerhalb
                     return null;
                 }
                 
-                double t = (o.X - e1.X * v - e2.X * w) / -r.Direction.X;
+                double t = (e2 * q) / det;
                 if (t < 0) { //Kein Schnittpunkt
                     return null;
                 }
