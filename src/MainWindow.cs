@@ -4,18 +4,20 @@ using System.Windows.Forms;
 namespace RaytracerGUI
 {
     /// <summary>
-    /// Hauptfenster: lädt eine Szene und zeigt ihre Objekte
+    /// Hauptfenster: lädt eine Szene, zeigt ihre Objekte und ihr Bild
     /// </summary>
     class MainWindow : Form
     {
         private Scene scene;
         internal ListBox objektListe = new ListBox();
+        internal PictureBox bild = new PictureBox();
 
         public MainWindow(string[] args)
         {
             Text = "Raytracer";
             ClientSize = new System.Drawing.Size(800, 500);
 
+            bild.Dock = DockStyle.Fill;
             objektListe.Dock = DockStyle.Left;
             objektListe.Width = 200;
 
@@ -24,6 +26,7 @@ namespace RaytracerGUI
             datei.DropDownItems.Add("Szene öffnen…", null, SzeneOeffnen);
             menu.Items.Add(datei);
 
+            Controls.Add(bild);
             Controls.Add(objektListe);
             Controls.Add(menu);
             MainMenuStrip = menu;
@@ -55,11 +58,20 @@ namespace RaytracerGUI
                 {
                     objektListe.Items.Add(objekt);
                 }
+                Rendern();
             }
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message, "Fehler beim Laden");
             }
+        }
+
+        // Bild in der Größe der PictureBox berechnen
+        private void Rendern()
+        {
+            Cursor = Cursors.WaitCursor;
+            bild.Image = Raytracer.Render(scene, bild.Width, bild.Height);
+            Cursor = Cursors.Default;
         }
     }
 }

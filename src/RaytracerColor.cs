@@ -1,3 +1,4 @@
+using System;
 using System.Globalization;
 using System.Xml;
 
@@ -40,6 +41,33 @@ namespace RaytracerGUI
         public static RaytracerColor operator *(double f, RaytracerColor c)
         {
             return new RaytracerColor(f * c.r, f * c.g, f * c.b);
+        }
+
+        public static RaytracerColor operator +(RaytracerColor a, RaytracerColor c)
+        {
+            return new RaytracerColor(a.r + c.r, a.g + c.g, a.b + c.b);
+        }
+
+        // Komponentenweises Produkt
+        public static RaytracerColor operator *(RaytracerColor a, RaytracerColor c)
+        {
+            return new RaytracerColor(a.r * c.r, a.g * c.g, a.b * c.b);
+        }
+
+        public bool IsBlack
+        {
+            get { return r == 0 && g == 0 && b == 0; }
+        }
+
+        // Jede Komponente auf 0..1 begrenzt
+        public System.Drawing.Color ToColor()
+        {
+            return System.Drawing.Color.FromArgb(Kanal(r), Kanal(g), Kanal(b));
+        }
+
+        private static int Kanal(double wert)
+        {
+            return (int)Math.Round(255 * Math.Min(1, Math.Max(0, wert)));
         }
     }
 }

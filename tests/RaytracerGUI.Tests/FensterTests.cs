@@ -7,12 +7,13 @@ namespace RaytracerGUI.Tests
     public class FensterTests
     {
         [Fact]
-        public void FensterZeigtObjekteDerSzene()
+        public void FensterZeigtObjekteUndBildDerSzene()
         {
             using (MainWindow fenster = new MainWindow(new[] { Path.Combine(SzeneTests.Beispiel, "szene.xml") }))
             {
                 Assert.Equal(3, fenster.objektListe.Items.Count);
                 Assert.Equal("Wuerfel: Triangle Mesh", fenster.objektListe.Items[0].ToString());
+                Assert.NotNull(fenster.bild.Image);
             }
         }
     }
