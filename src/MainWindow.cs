@@ -4,13 +4,17 @@ using System.Windows.Forms;
 namespace RaytracerGUI
 {
     /// <summary>
-    /// Hauptfenster: lädt eine Szene, zeigt ihre Objekte und ihr Bild
+    /// Hauptfenster: lädt eine Szene, zeigt ihre Objekte und ihr Bild und verschiebt Objekte
     /// </summary>
     class MainWindow : Form
     {
         private Scene scene;
         internal ListBox objektListe = new ListBox();
         internal PictureBox bild = new PictureBox();
+        internal NumericUpDown xFeld = new NumericUpDown();
+        internal NumericUpDown yFeld = new NumericUpDown();
+        internal NumericUpDown zFeld = new NumericUpDown();
+        internal Button verschiebenKnopf = new Button();
 
         public MainWindow(string[] args)
         {
@@ -18,8 +22,24 @@ namespace RaytracerGUI
             ClientSize = new System.Drawing.Size(800, 500);
 
             bild.Dock = DockStyle.Fill;
-            objektListe.Dock = DockStyle.Left;
-            objektListe.Width = 200;
+            // Links: Liste der Objekte, darunter x, y, z und der Knopf zum Verschieben
+            FlowLayoutPanel links = new FlowLayoutPanel();
+            links.Dock = DockStyle.Left;
+            links.Width = 200;
+            objektListe.Size = new System.Drawing.Size(190, 300);
+            links.Controls.Add(objektListe);
+            foreach (NumericUpDown feld in new[] { xFeld, yFeld, zFeld })
+            {
+                feld.DecimalPlaces = 2;
+                feld.Minimum = -1000;
+                feld.Maximum = 1000;
+                feld.Width = 58;
+                links.Controls.Add(feld);
+            }
+            verschiebenKnopf.Text = "Verschieben";
+            verschiebenKnopf.AutoSize = true;
+            verschiebenKnopf.Click += Verschieben;
+            links.Controls.Add(verschiebenKnopf);
 
             MenuStrip menu = new MenuStrip();
             ToolStripMenuItem datei = new ToolStripMenuItem("Datei");
@@ -27,7 +47,7 @@ namespace RaytracerGUI
             menu.Items.Add(datei);
 
             Controls.Add(bild);
-            Controls.Add(objektListe);
+            Controls.Add(links);
             Controls.Add(menu);
             MainMenuStrip = menu;
 
@@ -63,6 +83,17 @@ namespace RaytracerGUI
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message, "Fehler beim Laden");
+            }
+        }
+
+        // Ausgewähltes Objekt verschieben und neu rendern
+        private void Verschieben(object sender, EventArgs e)
+        {
+            RaytracerObject objekt = objektListe.SelectedItem as RaytracerObject;
+            if (objekt != null)
+            {
+                objekt.Verschieben(new Vector3D((double)xFeld.Value, (double)yFeld.Value, (double)zFeld.Value));
+                Rendern();
             }
         }
 

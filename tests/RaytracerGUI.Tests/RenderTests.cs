@@ -16,7 +16,7 @@ namespace RaytracerGUI.Tests
             Assert.Equal(Color.Black.ToArgb(), bild.GetPixel(0, 0).ToArgb());
 
             // Beleuchtetes rotes Oktaeder: Farbton rot, heller als ambient allein
-            Color rot = bild.GetPixel(120, 62);
+            Color rot = bild.GetPixel(128, 66);
             Assert.True(rot.G < rot.R / 4 && rot.B < rot.R / 4);
             Assert.True(rot.R > 3 * scene.GetMaterialByName("rot").AmbientColor.ToColor().R);
 
@@ -24,8 +24,8 @@ namespace RaytracerGUI.Tests
             Assert.Equal(scene.GetMaterialByName("spiegel").AmbientColor.ToColor().ToArgb(), bild.GetPixel(50, 68).ToArgb());
 
             // Der Boden spiegelt das rote Oktaeder
-            Color spiegelung = bild.GetPixel(112, 90);
-            Color boden = bild.GetPixel(130, 90);
+            Color spiegelung = bild.GetPixel(120, 100);
+            Color boden = bild.GetPixel(108, 100);
             Assert.True(spiegelung.R - spiegelung.B > boden.R - boden.B + 5);
         }
     }
