@@ -61,19 +61,19 @@ namespace RaytracerGUI
                 {
                     ambientColor = new RaytracerColor(matCol.FirstChild);
                     if (matCol.Attributes["factor"] != null)
-                        ambientColor = double.Parse(matCol.Attributes["factor"].Value)*ambientColor;
+                        ambientColor = double.Parse(matCol.Attributes["factor"].Value, System.Globalization.CultureInfo.InvariantCulture)*ambientColor;
                 }
                 else if (matCol.Name == "diffuse")
                 {
                     diffuseColor = new RaytracerColor(matCol.FirstChild);
                     if (matCol.Attributes["factor"] != null)
-                        diffuseColor = double.Parse(matCol.Attributes["factor"].Value)*diffuseColor;
+                        diffuseColor = double.Parse(matCol.Attributes["factor"].Value, System.Globalization.CultureInfo.InvariantCulture)*diffuseColor;
                 }
                 else if (matCol.Name == "specular")
                 {
                     specularColor = new RaytracerColor(matCol.FirstChild);
                     if (matCol.Attributes["factor"] != null)
-                        specularColor = double.Parse(matCol.Attributes["factor"].Value)*specularColor;
+                        specularColor = double.Parse(matCol.Attributes["factor"].Value, System.Globalization.CultureInfo.InvariantCulture)*specularColor;
                     if (matCol.Attributes["exponent"] != null)
                         phongSpecularExponent = int.Parse(matCol.Attributes["exponent"].Value);
                 }
@@ -81,7 +81,7 @@ namespace RaytracerGUI
                 {
                     reflectionColor = new RaytracerColor(matCol.FirstChild);
                     if (matCol.Attributes["factor"] != null)
-                        reflectionColor = double.Parse(matCol.Attributes["factor"].Value)*reflectionColor;
+                        reflectionColor = double.Parse(matCol.Attributes["factor"].Value, System.Globalization.CultureInfo.InvariantCulture)*reflectionColor;
                 }
             }
 

@@ -92,13 +92,13 @@ namespace RaytracerGUI {
             while ((strLine = fileReader.ReadLine()) != null) {
                 // Ecke
                 if (strLine.StartsWith("v ")) {
-                    string[] words = strLine.Substring(2).Trim().Split(' ');
+                    string[] words = strLine.Substring(2).Trim().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                     Vector3D corner = new Vector3D(double.Parse(words[0], System.Globalization.CultureInfo.InvariantCulture.NumberFormat),
                                                    double.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture.NumberFormat),
                                                    double.Parse(words[2], System.Globalization.CultureInfo.InvariantCulture.NumberFormat));
                     points.Add(corner);
                 } else if (strLine.StartsWith("vn ")) {
-                    string[] words = strLine.Substring(3).Trim().Split(' ');
+                    string[] words = strLine.Substring(3).Trim().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                     Vector3D normal = new Vector3D(double.Parse(words[0], NumberFormatInfo.InvariantInfo),
                                                    double.Parse(words[1], NumberFormatInfo.InvariantInfo),
                                                    double.Parse(words[2], NumberFormatInfo.InvariantInfo)).Normalized;
@@ -120,7 +120,7 @@ namespace RaytracerGUI {
                     // Dreiecksfläche eingelesen
                 else if (strLine.StartsWith("f ")) {
                     Vector3D[] Normalen = new Vector3D[3];
-                    string[] words = strLine.Substring(2).Trim().Split(' ');
+                    string[] words = strLine.Substring(2).Trim().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 
                     //Ein Viereck oder höherdimensionales Polygon überspringen
                     if (words.Length == 3) {
@@ -133,10 +133,12 @@ namespace RaytracerGUI {
                                 strIndex1 = words[i];
                             } else {
                                 strIndex1 = words[i].Substring(0, index1);
-                                index1 = words[i].LastIndexOf('/');
-                                string strIndex2 = words[i].Substring(index1 + 1);
-                                Normalen[i] = normals[int.Parse(strIndex2) - 1];
-                                mit_Phong = true;
+                                int index2 = words[i].LastIndexOf('/');
+                                if (index2 > index1) { //Normalenindex nur bei v//vn oder v/vt/vn
+                                    string strIndex2 = words[i].Substring(index2 + 1);
+                                    Normalen[i] = normals[int.Parse(strIndex2) - 1];
+                                    mit_Phong = true;
+                                }
                             }
                             int koordinatenindex = int.Parse(strIndex1) - 1;
                             coordinateIndices[i] = koordinatenindex;
@@ -154,6 +156,10 @@ namespace RaytracerGUI {
                                 t = new PhongShadedTriangle(Ecken, Normalen);
                             } else {
                                 t = new Triangle(Ecken);
+                            }
+                            if (mesh == null) { //Flächen vor der ersten Gruppe: Netz nach der Datei benennen
+                                mesh = new RaytracerTriangleMesh(System.IO.Path.GetFileNameWithoutExtension(strPath), strPath.IndexOf(':') != -1 ? strPath : strBasePath + System.IO.Path.DirectorySeparatorChar + strPath);
+                                mesh.theMaterial = mat;
                             }
                             mesh._triangles.Add(t);
                         }
@@ -330,7 +336,7 @@ namespace RaytracerGUI {
                         wert = right_value;
                         point = pointneu3;
                         normal = normalneu3;
-                    } else if (right_value>left_value) {
+                    } else {
                         wert = left_value;
                         point = pointneu2;
                         normal = normalneu2;
@@ -400,7 +406,7 @@ namespace RaytracerGUI {
                 }
 
                 normal = (e1 ^ e2).Normalized;//Normale der Dreiecksfläche
-                point = r.Start + t * r.Direction + normal * 0.01;//Schnittpunkt mit einem "Zuwachswert"
+                point = r.Start + t * r.Direction + normal * (normal * r.Direction > 0 ? -0.01 : 0.01);//Schnittpunkt mit einem "Zuwachswert" zur Seite des Strahls
                 double[] array = new double[3];
                 array[0] = v;
                 array[1] = w;
