@@ -43,12 +43,12 @@ namespace RaytracerGUI {
         /// <summary >
         /// Reicht das Einlesen an die statische Methode ReadObjFile weiter.
         /// </summary >
-        /// <param name="beis">Basispfad</param >
+        /// <param name="strBasePath">Basispfad</param >
         /// <param name="node">XmlNode</param >
         /// <param name="s">Scene</param >
         /// <param name="obj">List von RaytracerObject</param >
-        public void Lesen(string beis, XmlNode node, Scene s, List<RaytracerObject> obj) {
-            ReadObjFile( beis, node, s, obj);
+        public void Lesen(string strBasePath, XmlNode node, Scene s, List<RaytracerObject> obj) {
+            ReadObjFile( strBasePath, node, s, obj);
         }
 
         /// <summary >
