@@ -322,24 +322,24 @@ namespace RaytracerGUI {
                     return tneu;
                 }
                 else if (hit && dreiecke == null) { //Schnittpunkt im Kind-Bereich finden
-                    Vector3D normalneu2;
-                    Vector3D pointneu2;
-                    Vector3D normalneu3;
-                    Vector3D pointneu3;
+                    Vector3D normalLeft;
+                    Vector3D pointLeft;
+                    Vector3D normalRight;
+                    Vector3D pointRight;
 
-                    double left_value = left.Intersects(strahl, out pointneu2, out normalneu2);
-                    double right_value = right.Intersects(strahl, out pointneu3, out normalneu3);
+                    double left_value = left.Intersects(strahl, out pointLeft, out normalLeft);
+                    double right_value = right.Intersects(strahl, out pointRight, out normalRight);
                     double wert = double.PositiveInfinity;
 
                     //Nächsten Treffer der Kinder wählen
                     if (left_value>right_value) {
                         wert = right_value;
-                        point = pointneu3;
-                        normal = normalneu3;
+                        point = pointRight;
+                        normal = normalRight;
                     } else {
                         wert = left_value;
-                        point = pointneu2;
-                        normal = normalneu2;
+                        point = pointLeft;
+                        normal = normalLeft;
                     }
                     
                     return wert;
