@@ -407,11 +407,7 @@ namespace RaytracerGUI {
 
                 normal = (e1 ^ e2).Normalized;//Normale der Dreiecksfläche
                 point = r.Start + t * r.Direction + normal * (normal * r.Direction > 0 ? -0.01 : 0.01);//Schnittpunkt mit einem "Zuwachswert" zur Seite des Strahls
-                double[] array = new double[3];
-                array[0] = v;
-                array[1] = w;
-                array[2] = t;
-                return array;
+                return new double[] { v, w, t };
             }
         }
         
